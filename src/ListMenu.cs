@@ -186,7 +186,6 @@ namespace TELLEVAN.Windows.Forms
 						throw new Exception("DataSource Invalid");
 					}
 				}
-				m_FirstLoad = false;
 			}
 			get
 			{
@@ -444,9 +443,8 @@ namespace TELLEVAN.Windows.Forms
 			// 
 			this.panel1.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			this.panel1.Controls.Add(this.panel2);
-			this.panel1.Controls.Add(this.hScrollBar1);
-			this.panel1.Controls.Add(this.vScrollBar1);
-			this.panel1.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.Controls.Add(this.hScrollBar1);
+			this.Controls.Add(this.vScrollBar1);
 			this.panel1.Location = new System.Drawing.Point(0, 0);
 			this.panel1.Name = "panel1";
 			this.panel1.Size = new System.Drawing.Size(160, 310);
@@ -466,6 +464,7 @@ namespace TELLEVAN.Windows.Forms
 			this.hScrollBar1.Name = "hScrollBar1";
 			this.hScrollBar1.Size = new System.Drawing.Size(159, 16);
 			this.hScrollBar1.TabIndex = 4;
+			this.hScrollBar1.Scroll += new System.Windows.Forms.ScrollEventHandler(this.hScrollBar1_Scroll);
 			// 
 			// vScrollBar1
 			// 
@@ -473,6 +472,7 @@ namespace TELLEVAN.Windows.Forms
 			this.vScrollBar1.Name = "vScrollBar1";
 			this.vScrollBar1.Size = new System.Drawing.Size(16, 294);
 			this.vScrollBar1.TabIndex = 3;
+			this.vScrollBar1.Scroll += new System.Windows.Forms.ScrollEventHandler(this.vScrollBar1_Scroll);
 			// 
 			// ListMenu
 			// 
@@ -491,6 +491,8 @@ namespace TELLEVAN.Windows.Forms
 			hScrollBar1.Visible = false;
 			vScrollBar1.Visible = false;
 			vScrollBar1.Width = 16;
+			m_FirstLoad = false;
+			LoadMenu();
 		}
 
 		/// <summary>
@@ -569,7 +571,8 @@ namespace TELLEVAN.Windows.Forms
 				catch{}
 			}
 
-            //树的父子级关系构造及设置
+            //树的父子级关系构造及设置(按Code顺序插入，父项总在子项之前)
+            Array.Sort(btnMenu, delegate(Button a, Button b) { return string.CompareOrdinal(a.Code, b.Code); });
             Button mySortBtn = null;
             if (tRowsCount > 0)
 			{
@@ -595,6 +598,14 @@ namespace TELLEVAN.Windows.Forms
                     mySortBtn = mySortBtn.RootButton;
                 }
 			}
+            //有子项的菜单项显示折叠图标
+            foreach (Button btn in btnMenu)
+            {
+                if (btn.ExpandAble && btn.Image == null)
+                {
+                    btn.Image = m_ItemImageClose;
+                }
+            }
             //目前是按树型设置menu排列
 			//button(MenuItem)按位置排序显示
 			m_ItemCount = -1;
@@ -908,9 +919,18 @@ namespace TELLEVAN.Windows.Forms
             {
                 if (waitSortBtn.Code[i] < mySortBtn.Code[i])
                 {
+                    if (mySortBtn.PrevButton != null)
+                    {
+                        waitSortBtn.PrevButton = mySortBtn.PrevButton;
+                        mySortBtn.PrevButton.NextButton = waitSortBtn;
+                    }
                     waitSortBtn.NextButton = mySortBtn;
                     mySortBtn.PrevButton = waitSortBtn;
                     inserted = true;
+                    break;
+                }
+                else if (waitSortBtn.Code[i] > mySortBtn.Code[i])
+                {//比mySortBtn大,不再比较
                     break;
                 }
             }
@@ -918,19 +938,8 @@ namespace TELLEVAN.Windows.Forms
             {
                 Button tNextBtn = mySortBtn.NextButton;
                 if (tNextBtn != null)
-                {//有下一个兄弟
-                    for (int i = 0; i < tlength; i++)
-                    {
-                        if (tNextBtn.Code[i] > waitSortBtn.Code[i] && waitSortBtn.Code[i] > mySortBtn.Code[i])
-                        {//waitSortBtn插入mySortBtn与下一个兄弟之间
-                            tNextBtn.PrevButton = waitSortBtn;
-                            waitSortBtn.NextButton = tNextBtn;
-                            waitSortBtn.PrevButton = mySortBtn;
-                            mySortBtn.NextButton = waitSortBtn;
-                            inserted = true;
-                            break;
-                        }
-                    }
+                {//有下一个兄弟,交给下一个兄弟比较
+                    return AddNextButton(tNextBtn, waitSortBtn);
                 }
                 else
                 {//waitSortBtn插入mySortBtn与null之间
@@ -969,7 +978,7 @@ namespace TELLEVAN.Windows.Forms
                 btn.Top = m_MenuItemHeight * m_ItemCount;
                 panel1.Controls.Add(btn);
                 AllText = AllText + "\n" + btn.Text + "|TOP:" + btn.Top.ToString();
-                if (btn.ChildButton != null)
+                if (btn.ChildButton != null && btn.Expand)
                 {
                     GetBtnTop(btn.ChildButton);
                 }
@@ -1090,6 +1099,9 @@ namespace TELLEVAN.Windows.Forms
                 }
                 btn.Expand = false;
             }
+            //展开或折叠后重新排列菜单项
+            m_ItemCount = -1;
+            GetBtnTop(btn.RootButton);
             int columnCount = btnMenu.Length;
             for (int i = 0; i < columnCount; i++)
             {
