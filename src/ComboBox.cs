@@ -170,6 +170,7 @@ namespace TELLEVAN.Windows.Forms
 					{
 						ListBox1.Items.Clear();
 						ListBox1.Items.Add(new ListItem(sT, oV));
+						ListBox1.SelectedIndex = 0;
 						ZNList.Text = sT;
 						ResetSize(false);
 					}
