@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -57,7 +58,9 @@ namespace TELLEVAN.Windows.Forms.Tests
             Assert.Equal("first", first.GetPropertyValue("Remark"));
             Assert.Same(first, Form.GetInstance(type, new object[] { "second" }));
             first.Dispose();
-            Assert.Equal("third", Form.GetInstance(type, new object[] { "third" }).GetPropertyValue("Remark"));
+            Form third = Form.GetInstance(type, new object[] { "third" });
+            Assert.Equal("third", third.GetPropertyValue("Remark"));
+            third.Dispose();
 
             Form main = new Form();
             main.IsMdiContainer = true;
@@ -67,6 +70,22 @@ namespace TELLEVAN.Windows.Forms.Tests
             Assert.Equal("ZalnoVel_Cost.FeeTotal", fee.GetType().FullName);
             Assert.Equal("1111", fee.GetPropertyValue("optionItem"));
             main.Close();
+        }
+
+        [Fact]
+        public void MenuItemCarriesTheFormItOpens()
+        {
+            MenuItem item = new MenuItem("7", "0101", "orders", "Orders...", typeof(OrderForm).FullName + "," + typeof(OrderForm).Assembly.GetName().Name, "1", (int)FormWindowState.Maximized, 1);
+            item.NotDispalyBtnArray.Add("btnSave");
+
+            Form form = Form.GetInstance(item.ClassName, new object[] { item.Name });
+            form.NotDispalyBtnArray = item.NotDispalyBtnArray;
+            form.WindowState = (FormWindowState)item.WindowState;
+            form.Show();
+            Assert.Equal("Orders...", item.Text);
+            Assert.Equal("orders", form.GetPropertyValue("Remark"));
+            Assert.False(((OrderForm)form).SaveButton.Visible);
+            form.Dispose();
         }
 
         [Fact]
@@ -81,6 +100,8 @@ namespace TELLEVAN.Windows.Forms.Tests
             Assert.Same(form.SaveButton, form.FindButton(form, "btnSave"));
             Assert.Null(form.FindButton(form, "btnNone"));
             Assert.Equal("TELLEVAN.Windows.Forms.Tests", form.AssemblyName);
+            form.DoubleBuffer = true;
+            Assert.Equal(true, typeof(Control).GetMethod("GetStyle", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { ControlStyles.DoubleBuffer }));
         }
     }
 }
