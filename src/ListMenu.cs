@@ -572,6 +572,7 @@ namespace TELLEVAN.Windows.Forms
 			}
 
             //树的父子级关系构造及设置(按Code顺序插入，父项总在子项之前)
+            Button tLastRowBtn = tRowsCount > 0 ? btnMenu[tRowsCount - 1] : null;//最后一行的菜单项(多行模式下在最下面)
             Array.Sort(btnMenu, delegate(Button a, Button b) { return string.CompareOrdinal(a.Code, b.Code); });
             Button mySortBtn = null;
             if (tRowsCount > 0)
@@ -649,7 +650,7 @@ namespace TELLEVAN.Windows.Forms
 			}
 			else if(tRowsCount > 0 && (m_Alignment == AlignMode.TOP || m_Alignment == AlignMode.BOTTOM))
 			{//多行模式
-				int tSum = btnMenu[tRowsCount-1].Top + m_MenuItemHeight;//所有菜单项总高度
+				int tSum = tLastRowBtn.Top + m_MenuItemHeight;//所有菜单项总高度
 				if(tSum>this.Height)
 				{//添加垂直滚动条
 					vScrollBar1.Visible = true;
@@ -975,7 +976,8 @@ namespace TELLEVAN.Windows.Forms
             for (Button btn = mybtn.FirstButton; btn != null; btn = btn.NextButton)
             {
                 m_ItemCount++;
-                btn.Top = m_MenuItemHeight * m_ItemCount;
+                if (m_Alignment == AlignMode.LEFT || m_Alignment == AlignMode.RIGHT)
+                    btn.Top = m_MenuItemHeight * m_ItemCount;
                 panel1.Controls.Add(btn);
                 AllText = AllText + "\n" + btn.Text + "|TOP:" + btn.Top.ToString();
                 if (btn.ChildButton != null && btn.Expand)
@@ -1074,7 +1076,7 @@ namespace TELLEVAN.Windows.Forms
                 btn.Image = m_ItemImageClose;
             }
             btn.ImageAlign = ContentAlignment.MiddleLeft;
-            string[] tRootColumnName = m_SortColumn.Split(',');
+            string[] tRootColumnName = (m_SortColumn ?? this.DataSource.Columns[0].ColumnName).Split(',');
             btn.Code = this.DataSource.Rows[index][tRootColumnName[0]].ToString();
             btn = GetParent(btn, index);
             return btn;
@@ -1140,7 +1142,7 @@ namespace TELLEVAN.Windows.Forms
         private Button GetParent(Button btn, int index)
         {
             //根据排序列数确定父结点
-            string[] sort = m_SortColumn.Split(',');
+            string[] sort = (m_SortColumn ?? this.DataSource.Columns[0].ColumnName).Split(',');
             int count = sort.Length;//排序列数
             switch (count)
             {

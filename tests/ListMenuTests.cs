@@ -117,6 +117,54 @@ namespace TELLEVAN.Windows.Forms.Tests
         }
 
         [Fact]
+        public void WithoutSortColumnTheFirstColumnHoldsTheCodes()
+        {
+            ListMenu menu = new ListMenu();
+            menu.TextColName = "Name";
+            menu.DataSource = Rows("02,01,0101");
+            System.Windows.Forms.Form form = UI.Show(menu);
+
+            Assert.Equal("01(0101) 02", Tree(((Button)Items(menu).Controls[0]).RootButton));
+            form.Close();
+        }
+
+        /// <summary>Each shown item's code and place, in menu order.</summary>
+        static string Places(ListMenu menu)
+        {
+            string s = "";
+            foreach (Button b in Items(menu).Controls)
+            {
+                s += " " + b.Code + "@" + b.Left + "," + b.Top;
+            }
+            return s.Trim();
+        }
+
+        [Fact]
+        public void TopAlignmentLaysTheItemsInRows()
+        {
+            ListMenu menu = Menu(44);
+            menu.Alignment = ListMenu.AlignMode.TOP;
+            menu.Width = 225;
+            ListMenu lines = Menu(44);
+            lines.Alignment = ListMenu.AlignMode.TOP;
+            lines.Width = 150;
+            lines.MultiLine = true;
+            System.Windows.Forms.Form form = UI.Show(menu, lines);
+            menu.DataSource = Rows("01,0101,02");
+            lines.DataSource = Rows("05,01,02,03,04");
+
+            Assert.Equal("01@0,0 02@150,0", Places(menu));
+            Assert.Equal("01@75,0 02@0,22 03@75,22 04@0,44 05@0,0", Places(lines));
+            bool bar = false;
+            foreach (Control c in lines.Controls)
+            {
+                bar |= c is VScrollBar && c.Visible;
+            }
+            Assert.True(bar);
+            form.Close();
+        }
+
+        [Fact]
         public void ScrollBarAndWheelMoveTheItems()
         {
             ListMenu menu = Menu(60);
