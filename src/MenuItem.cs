@@ -41,6 +41,7 @@ namespace TELLEVAN.Windows.Forms
 			IsChild = isChild;
 			WindowState = state; 
 			Type = type;
+			Parameters = string.Join(",", parameters);
 		}
 	}
 }

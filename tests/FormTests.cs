@@ -75,15 +75,15 @@ namespace TELLEVAN.Windows.Forms.Tests
         [Fact]
         public void MenuItemCarriesTheFormItOpens()
         {
-            MenuItem item = new MenuItem("7", "0101", "orders", "Orders...", typeof(OrderForm).FullName + "," + typeof(OrderForm).Assembly.GetName().Name, "1", (int)FormWindowState.Maximized, 1);
+            MenuItem item = new MenuItem("7", "0101", "orders", "Orders...", typeof(OrderForm).FullName + "," + typeof(OrderForm).Assembly.GetName().Name, "1", (int)FormWindowState.Maximized, 1, "urgent");
             item.NotDispalyBtnArray.Add("btnSave");
 
-            Form form = Form.GetInstance(item.ClassName, new object[] { item.Name });
+            Form form = Form.GetInstance(item.ClassName, item.Parameters.Split(','));
             form.NotDispalyBtnArray = item.NotDispalyBtnArray;
             form.WindowState = (FormWindowState)item.WindowState;
             form.Show();
             Assert.Equal("Orders...", item.Text);
-            Assert.Equal("orders", form.GetPropertyValue("Remark"));
+            Assert.Equal("urgent", form.GetPropertyValue("Remark"));
             Assert.False(((OrderForm)form).SaveButton.Visible);
             form.Dispose();
         }
