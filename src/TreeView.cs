@@ -165,7 +165,7 @@ namespace TELLEVAN.Windows.Forms
         {
             get
             {
-                return ((TreeNode)this.SelectedNode).NodeID;
+                return this.SelectedNode == null ? null : ((TreeNode)this.SelectedNode).NodeID;
             }
             set
             {

@@ -42,6 +42,7 @@ namespace TELLEVAN.Windows.Forms.Tests
             tree.DataSource = Rows(typeof(string));
 
             Assert.Equal("Root(B(B1) A(A1)) Orphan", Shape(tree.Nodes));
+            Assert.Null(tree.SelectedNodeID);
             tree.SelectedNodeID = "4";
             Assert.Equal("A1", tree.SelectedNode.Text);
             Assert.Equal("4", tree.SelectedNodeID);
