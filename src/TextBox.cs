@@ -297,6 +297,9 @@ namespace TELLEVAN.Windows.Forms
         }        
         private void TextBox_TextChanged(object sender, EventArgs e)
         {           
+            //本次按键只用于这一次文本变化，之后的代码赋值不再受其影响
+            char tKeyChar = m_KeyChar;
+            m_KeyChar = '\0';
             if (m_Text_Old == "")
             {
                 m_Text_Old = m_DefaultValue;
@@ -321,7 +324,7 @@ namespace TELLEVAN.Windows.Forms
                 if (this.LessThanZero == true)
                 {
                     //减号
-                    if (m_KeyChar == '-')
+                    if (tKeyChar == '-')
                     {
                         //如果原来没有内容
                         if (m_Text_Old == "")
@@ -331,7 +334,7 @@ namespace TELLEVAN.Windows.Forms
                     }
                 }
                 //如果是小数
-                if (m_KeyChar == '.')
+                if (tKeyChar == '.')
                 {
                     //如果小数点不合法
                     if (this.NumericType == NumericTypes.Int16 || this.NumericType == NumericTypes.Int32 || this.NumericType == NumericTypes.Int64)

@@ -32,6 +32,8 @@ namespace TELLEVAN.Windows.Forms.Tests
             Type(box, '-');
             Type(box, '.');
             Assert.Equal("12", box.Text);
+            box.Text = "34";
+            Assert.Equal("34", box.Text);
             Type(box, '\b');
             Type(box, '\b');
             Assert.Equal("0", box.Text);
