@@ -25,7 +25,7 @@ namespace TELLEVAN.Windows.Forms
             Font font = this.Font;
             SolidBrush brush = new SolidBrush(this.ForeColor);
             SizeF sf = g.MeasureString(this.Text, this.Font);
-            int len = System.Convert.ToInt16(sf.Width / this.Width) + 1;
+            int len = this.Width > 0 ? System.Convert.ToInt16(sf.Width / this.Width) + 1 : 1;
             this.Height = System.Convert.ToInt16((sf.Height + lineDistance) * len);
             this.AutoSize = false;
             float xoffset = 0f;

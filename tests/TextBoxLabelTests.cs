@@ -80,6 +80,9 @@ namespace TELLEVAN.Windows.Forms.Tests
                 label.Width = (int)(size.Width / 2.3f);
                 UI.Raise(label, "OnPaint", new PaintEventArgs(g, new Rectangle(0, 0, 400, 400)));
                 Assert.Equal((int)System.Math.Round((size.Height + 4) * 3), label.Height);
+                label.Width = 0;
+                UI.Raise(label, "OnPaint", new PaintEventArgs(g, new Rectangle(0, 0, 400, 400)));
+                Assert.Equal((int)System.Math.Round(size.Height + 4), label.Height);
             }
             form.Close();
         }
