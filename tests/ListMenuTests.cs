@@ -42,6 +42,16 @@ namespace TELLEVAN.Windows.Forms.Tests
             return null;
         }
 
+        static VScrollBar VBar(ListMenu menu)
+        {
+            VScrollBar bar = null;
+            foreach (Control c in menu.Controls)
+            {
+                bar = c as VScrollBar ?? bar;
+            }
+            return bar;
+        }
+
         /// <summary>The codes of the items shown, top to bottom, each with its top.</summary>
         static string Shown(ListMenu menu)
         {
@@ -155,12 +165,7 @@ namespace TELLEVAN.Windows.Forms.Tests
 
             Assert.Equal("01@0,0 02@150,0", Places(menu));
             Assert.Equal("01@75,0 02@0,22 03@75,22 04@0,44 05@0,0", Places(lines));
-            bool bar = false;
-            foreach (Control c in lines.Controls)
-            {
-                bar |= c is VScrollBar && c.Visible;
-            }
-            Assert.True(bar);
+            Assert.True(VBar(lines).Visible);
             form.Close();
         }
 
@@ -171,11 +176,7 @@ namespace TELLEVAN.Windows.Forms.Tests
             menu.DataSource = Rows("01,02,03,04,05,06");
             System.Windows.Forms.Form form = UI.Show(menu);
             Panel items = Items(menu);
-            VScrollBar bar = null;
-            foreach (Control c in menu.Controls)
-            {
-                bar = c as VScrollBar ?? bar;
-            }
+            VScrollBar bar = VBar(menu);
 
             Assert.True(bar.Visible);
             Assert.Equal(items.Right, bar.Left);
