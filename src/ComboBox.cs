@@ -301,7 +301,7 @@ namespace TELLEVAN.Windows.Forms
 
 		private void ZNList_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
-			if (e.KeyValue == 40)
+			if (e.KeyCode == Keys.Down)
 			{
 				ListBox1.Focus();
 				ContextChange();
@@ -373,7 +373,7 @@ namespace TELLEVAN.Windows.Forms
 
 		private void ListBox1_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
-			if (e.KeyValue == 13)		//按回车寝
+			if (e.KeyCode == Keys.Enter)		//按回车键
 			{
 				if (ListBox1.SelectedItem != null)
 				{

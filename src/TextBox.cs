@@ -312,7 +312,7 @@ namespace TELLEVAN.Windows.Forms
                 return;
             }
             //退格键不用处理
-            if (m_KeyValue == 8)
+            if (m_KeyValue == (int)System.Windows.Forms.Keys.Back)
             {
                 return;
             }
