@@ -213,16 +213,16 @@ namespace TELLEVAN.Windows.Forms
 				int n_count = toolbar.Buttons.Count;
 				for (int i = 0; i < n_count; i++)
 				{
-					System.Windows.Forms.ToolBarButton strbtn = toolbar.Buttons[i];
+					System.Windows.Forms.ToolBarButton toolBarButton = toolbar.Buttons[i];
 
 					id = parentID + "_" + ctlParent.Name + "_" + i;
 					newPath = parentPath + "//Control[normalize-space(@ID)='" + id + "']";
-					txtZh = strbtn.Text;
+					txtZh = toolBarButton.Text;
 					txtX = "";
 					width = "";
 					ctlType = "System.Windows.Forms.ToolBarButton";
 					ctlName = i.ToString();
-					string strZhTip = strbtn.ToolTipText, strXTip = "";
+					string strZhTip = toolBarButton.ToolTipText, strXTip = "";
 					strMemo = "";
 					AddNode(parentPath, newPath, id, txtZh, txtX, width, ctlType, ctlName, strMemo, strZhTip, strXTip);
 				}

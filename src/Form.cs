@@ -148,8 +148,8 @@ namespace TELLEVAN.Windows.Forms
         public string GetPropertyName(object property)
         {
             BindingFlags bindingFlags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-            PropertyInfo[] FieldArray = this.GetType().GetProperties(bindingFlags);
-            foreach (PropertyInfo pi in FieldArray)
+            PropertyInfo[] propertyArray = this.GetType().GetProperties(bindingFlags);
+            foreach (PropertyInfo pi in propertyArray)
             {
                 if (pi.GetValue(this, null) == property)
                 {

@@ -986,7 +986,7 @@ namespace TELLEVAN.Windows.Forms
                 }
             }
         }
-        private void MenuItem_MouseEndter(object sender, EventArgs e)
+        private void MenuItem_MouseEnter(object sender, EventArgs e)
         {
             m_TempItemColor = ((Button)sender).BackColor;
             ((Button)sender).BackColor = m_EnterColor;
@@ -1068,7 +1068,7 @@ namespace TELLEVAN.Windows.Forms
                 btn.BackColor = m_ItemBackColor;
             }
             btn.Click += new EventHandler(btn_MouseClick); 
-            btn.MouseEnter += new EventHandler(MenuItem_MouseEndter); 
+            btn.MouseEnter += new EventHandler(MenuItem_MouseEnter); 
             btn.MouseLeave += new EventHandler(MenuItem_MouseLeave);
             btn.TextAlign = m_TextAlign;
             if (btn.ExpandAble)
@@ -1104,8 +1104,8 @@ namespace TELLEVAN.Windows.Forms
             //展开或折叠后重新排列菜单项
             m_ItemCount = -1;
             GetBtnTop(btn.RootButton);
-            int columnCount = btnMenu.Length;
-            for (int i = 0; i < columnCount; i++)
+            int btnCount = btnMenu.Length;
+            for (int i = 0; i < btnCount; i++)
             {
                 if (btnMenu[i].Equals(btn))
                 {
