@@ -262,8 +262,7 @@ namespace TELLEVAN.Windows.Forms
 
         public void TestMethod()
         {
-            TELLEVAN.Windows.Forms.Form f = new TELLEVAN.Windows.Forms.Form();
-            f = TELLEVAN.Windows.Forms.Form.GetInstance("ZalnoVel_Cost.FeeTotal,ZalnoVel_Cost", null);
+            TELLEVAN.Windows.Forms.Form f = TELLEVAN.Windows.Forms.Form.GetInstance("ZalnoVel_Cost.FeeTotal,ZalnoVel_Cost", null);
             f.SetPropertyValue("optionItem", "1111");
             f.MdiParent = this;
             f.Show();
